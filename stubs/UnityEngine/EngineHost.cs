@@ -22,7 +22,8 @@ namespace UnityEngine
         internal static int suspended;
         internal static int activeScene = -1;
 
-        internal static GameObject[] Objects() => objects.ToArray();
+        /// <summary>Every object of the loaded scene, in creation order (host side).</summary>
+        public static GameObject[] Objects() => objects.ToArray();
         internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
         internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 
