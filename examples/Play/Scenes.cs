@@ -37,7 +37,7 @@ public static class Scenes
         cutscene.fader.color = Color.black;
         cutscene.sentences = new[] { "Annelin! Annelin, wake up, the alarm is ringing!", "Mm... five more minutes, Teddy..." };
         cutscene.characterNames = new[] { "Plush Bear", "Annelin" };
-        cutscene.nameColors = new[] { new Color(0.9f, 0.6f, 0.2f), new Color(0.6f, 0.8f, 1f) };
+        cutscene.nameColors = new[] { new Color(1f, 0.6f, 0.2f), new Color(0.6f, 0.8f, 1f) };
         cutscene.textColors = new[] { Color.white };
         cutscene.portraits = new[] { Blank("BearPortrait") };
         cutscene.alarmSource = Obj("Alarm").AddComponent<AudioSource>();
