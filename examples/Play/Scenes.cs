@@ -227,7 +227,9 @@ public static class Scenes
         otherDoor.useLessonNoise = true;
         otherDoor.showWakeUpDialogue = true;
 
-        Zone("CorridorEnd", 4.5f, -0.7f, 0.4f, 1f).AddComponent<UniversalSceneTransitionTrigger>().nextSceneName = "Street";
+        UniversalSceneTransitionTrigger end = Zone("CorridorEnd", 4.5f, -0.7f, 0.4f, 1f).AddComponent<UniversalSceneTransitionTrigger>();
+        end.nextSceneName = "Street";
+        end.fadeCanvasGroup = Fade("CorridorEndFade", 0f);
     }
 
     // ---- Scene 5: the dark corridor ----
