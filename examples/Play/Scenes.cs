@@ -320,7 +320,13 @@ public static class Scenes
         pickup.noteSprite = Blank("NotePortrait");
         pickup.annelinSprite = intro.annelinSprite;
 
-        Zone("BedroomDoor", 2.5f, -0.7f, 0.4f, 1f).AddComponent<BedroomEndDoorTrigger>().fadeCanvasGroup = Fade("EndFade", 0f);
+        // The player is switched off while the intro runs, so the door gets its links here.
+        BedroomEndDoorTrigger door = Zone("BedroomDoor", 2.5f, -0.7f, 0.4f, 1f).AddComponent<BedroomEndDoorTrigger>();
+        door.fadeCanvasGroup = Fade("EndFade", 0f);
+        door.playerRoot = player.transform;
+        door.playerMovement = player;
+        door.playerJump = player.GetComponent<PlayerFakeJump>();
+        door.playerAnimator = player.animator;
     }
 
     static void Empty()
