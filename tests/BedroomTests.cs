@@ -7,14 +7,7 @@ using Xunit;
 /// <summary>Jobs 31-34: the bedroom, the text-input samples and the flags; and the whole game.</summary>
 public class BedroomTests : GameTest
 {
-    private static StreetDialogueManager Dialogue => StreetDialogueManager.Instance;
-    private static string Text => Shown(Dialogue.textDisplay);
 
-    private static void PutPlayerAt(float x)
-    {
-        Player.position = new Vector3(x, -0.7f, 0f);
-        Play("wait 0.1");
-    }
 
     private static void FinishBedroomIntro()
     {

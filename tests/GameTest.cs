@@ -66,6 +66,15 @@ public abstract class GameTest : IDisposable
     protected static GameObject Obj(string name) => GameObject.Find(name);
     protected static string Scene => SceneManager.GetActiveScene().name;
     protected static Transform Player => GameObject.FindGameObjectWithTag("Player").transform;
+    protected static StreetDialogueManager Dialogue => StreetDialogueManager.Instance;
+    protected static string Text => Shown(Dialogue.textDisplay);
+
+    /// <summary>Moves the player to x (and y, else on its own floor line) and lets the triggers see it.</summary>
+    protected static void PutPlayerAt(float x, float y = float.NaN)
+    {
+        Player.position = new Vector3(x, float.IsNaN(y) ? Player.position.y : y, 0f);
+        Play("wait 0.1");
+    }
 
     /// <summary>The part of the text the player can read now.</summary>
     protected static string Shown(TextMeshProUGUI text)

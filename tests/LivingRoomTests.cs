@@ -7,16 +7,16 @@ using Xunit;
 /// <summary>Jobs 8-17: the living room.</summary>
 public class LivingRoomTests : GameTest
 {
-    private static DialogueManager Dialogue => Find<DialogueManager>();
+    private static DialogueManager Home => Find<DialogueManager>();
 
     /// <summary>Plays the father reveal up to the sneaking part.</summary>
     private static void FinishReveal()
     {
         Load("LivingRoom");
         Play("wait 0.1");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space");
         Until(() => Find<PlayerMovement>().speed == 0.8f);
     }
@@ -26,7 +26,7 @@ public class LivingRoomTests : GameTest
     {
         FinishReveal();
         PlayerStatsUI.Instance.DecreaseSanity(100f);
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space");
         return Find<CalmDownManager>();
     }
@@ -42,13 +42,13 @@ public class LivingRoomTests : GameTest
         Assert.False(intro.playerMove.enabled);
 
         Until(() => intro.mainCamera.transform.position.x > 2.34f);
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Assert.Equal(-0.686f, intro.mainCamera.transform.position.x, 0.01f);
-        Assert.Equal("Uh-oh... this isn’t good. That’s not our dad anymore, Annelin... that’s a monster!", Dialogue.textDisplay.text);
+        Assert.Equal("Uh-oh... this isn’t good. That’s not our dad anymore, Annelin... that’s a monster!", Home.textDisplay.text);
         Assert.True(intro.fatherHuman.activeSelf);
 
         Play("Space Space");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Assert.False(intro.fatherHuman.activeSelf);
         Assert.True(intro.fatherMonster.activeSelf);
         Assert.Equal(2.343f, intro.mainCamera.transform.position.x, 0.01f);
@@ -89,10 +89,10 @@ public class LivingRoomTests : GameTest
         Play("wait 0.1");
         controller.StartBiteSequence();
         Assert.False(controller.monsterAnimator.GetBool("Bite"));
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Assert.Equal(0f, controller.mainCamera.transform.position.x, 0.01f);
         Play("Space Space");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Assert.True(controller.fatherMonster.activeSelf);
         Play("Space Space");
         Until(() => controller.playerMove.speed == 0.8f);
@@ -244,8 +244,8 @@ public class LivingRoomTests : GameTest
         Assert.Equal(100f, PlayerStatsUI.Instance.currentSanity, 0.1f);
         Assert.False(Find<PlayerMovement>().animator.GetBool("isPanicking"));
 
-        Until(() => Dialogue.dialogueBox.activeSelf);
-        Assert.Equal("We need to get past that monster somehow... oh, I’ve got it!", Dialogue.textDisplay.text);
+        Until(() => Home.dialogueBox.activeSelf);
+        Assert.Equal("We need to get past that monster somehow... oh, I’ve got it!", Home.textDisplay.text);
         Play("Space Space", "Space Space", "Space Space");
         Assert.True(Find<PlayerMovement>().enabled);
     }
@@ -262,8 +262,8 @@ public class LivingRoomTests : GameTest
         Play("wait 5");
         Assert.False(calm.isActive);
         Assert.Equal(2, PlayerStatsUI.Instance.currentHealth);
-        Until(() => Dialogue.dialogueBox.activeSelf);
-        Assert.Equal("We need to get past that monster somehow... oh, I’ve got it!", Dialogue.textDisplay.text);
+        Until(() => Home.dialogueBox.activeSelf);
+        Assert.Equal("We need to get past that monster somehow... oh, I’ve got it!", Home.textDisplay.text);
     }
 
     [Fact]
@@ -277,8 +277,8 @@ public class LivingRoomTests : GameTest
         Play("Space", "wait 1", "I");
         Assert.True(imagination.lavaObject.activeSelf);
         Assert.False(Find<PlayerMovement>().enabled);
-        Until(() => Dialogue.dialogueBox.activeSelf);
-        Assert.Equal("Whoa... the floor turned into lava! Careful - don’t fall, you’ll get hurt!", Dialogue.textDisplay.text);
+        Until(() => Home.dialogueBox.activeSelf);
+        Assert.Equal("Whoa... the floor turned into lava! Careful - don’t fall, you’ll get hurt!", Home.textDisplay.text);
 
         MonsterAI monster = imagination.monster.GetComponent<MonsterAI>();
         float monsterX = monster.transform.position.x;
@@ -293,7 +293,7 @@ public class LivingRoomTests : GameTest
         Assert.Equal(2, PlayerStatsUI.Instance.currentHealth);
 
         imagination.TriggerMonsterWarning();
-        Assert.Equal("Wait for the right moment, then jump onto the table - don’t let the monster catch you. It’s faster now!", Dialogue.textDisplay.text);
+        Assert.Equal("Wait for the right moment, then jump onto the table - don’t let the monster catch you. It’s faster now!", Home.textDisplay.text);
     }
 
     [Fact]
@@ -301,9 +301,9 @@ public class LivingRoomTests : GameTest
     {
         FinishReveal();
         Play("hold RightArrow 1.8", "Space", "wait 1", "I");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space", "wait 0.5", "I", "wait 1");
-        Assert.False(Dialogue.dialogueBox.activeSelf);
+        Assert.False(Home.dialogueBox.activeSelf);
         Assert.True(Find<PlayerMovement>().enabled);
     }
 
@@ -355,7 +355,7 @@ public class LivingRoomTests : GameTest
         HugTutorialManager hug = HugTutorialManager.Instance;
         Play("call HugTutorial StartHugTutorial");
         Assert.Equal(30f, PlayerStatsUI.Instance.currentSanity);
-        Assert.Equal("You did great! But I see that you're very upset and nervous.", Dialogue.textDisplay.text);
+        Assert.Equal("You did great! But I see that you're very upset and nervous.", Home.textDisplay.text);
         Play("F", "wait 0.5");
         Assert.Equal(0f, hug.finalFadeScreen.alpha);
 
@@ -366,9 +366,9 @@ public class LivingRoomTests : GameTest
 
         Play("hold X 3");
         Assert.Equal(100f, PlayerStatsUI.Instance.currentSanity);
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Assert.False(Find<PlayerMovement>().animator.GetBool("isHugging"));
-        Assert.Equal("I feel much better now! Thank you for the hug.", Dialogue.textDisplay.text);
+        Assert.Equal("I feel much better now! Thank you for the hug.", Home.textDisplay.text);
         Play("Space Space", "Space Space");
         Assert.True(hug.doorPrompt.activeSelf);
 
@@ -387,7 +387,7 @@ public class LivingRoomTests : GameTest
         hug.nextSceneName = "Nowhere";
         hug.StartHugTutorial();
         Play("Space Space", "Space Space", "Space Space", "hold X 3.5");
-        Until(() => Dialogue.dialogueBox.activeSelf);
+        Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space", "Space Space", "F", "wait 3");
         Assert.Equal("LivingRoom", Scene);
         Assert.Equal(1f, hug.finalFadeScreen.alpha);

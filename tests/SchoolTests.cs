@@ -4,8 +4,6 @@ using Xunit;
 /// <summary>Jobs 24-30: the school corridor and the dark corridor.</summary>
 public class SchoolTests : GameTest
 {
-    private static StreetDialogueManager Dialogue => StreetDialogueManager.Instance;
-    private static string Text => Shown(Dialogue.textDisplay);
     private static DarkCorridorSequenceController Sequence => DarkCorridorSequenceController.Instance;
 
     private static void LoadScene(string scene)
@@ -14,11 +12,6 @@ public class SchoolTests : GameTest
         Play("wait 0.1");
     }
 
-    private static void PutPlayerAt(float x)
-    {
-        Player.position = new Vector3(x, -0.7f, 0f);
-        Play("wait 0.1");
-    }
 
     /// <summary>Plays the dark corridor up to stage 3: intro line, locked exit, noise.</summary>
     private static void ReachStage3()

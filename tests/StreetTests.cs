@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>Jobs 18-23: the street.</summary>
 public class StreetTests : GameTest
 {
-    private static StreetDialogueManager Dialogue => StreetDialogueManager.Instance;
-    private static string Text => Shown(Dialogue.textDisplay);
 
     private static void LoadStreet()
     {
@@ -15,11 +13,6 @@ public class StreetTests : GameTest
         Play("wait 0.1");
     }
 
-    private static void PutPlayerAt(float x, float y = -0.675f)
-    {
-        Player.position = new Vector3(x, y, 0f);
-        Play("wait 0.1");
-    }
 
     [Fact]
     public void Job18_StreetDialogueManager_TypesLocksCompletesAdvances_ThenCallsBack_AndAsksAChoice()
@@ -105,17 +98,17 @@ public class StreetTests : GameTest
         PutPlayerAt(-2f, -1.3f);
         Assert.True(Dialogue.dialogueBox.activeSelf);
         Dialogue.textDisplay.text = "marker";
-        PutPlayerAt(-2f);
+        PutPlayerAt(-2f, -0.675f);
         PutPlayerAt(-2f, -1.3f);
         Assert.StartsWith("marker", Dialogue.textDisplay.text);
 
         StreetSimpleDialogueTrigger lines = Find<StreetSimpleDialogueTrigger>();
         lines.playOnlyOnce = false;
         Play("E E");
-        PutPlayerAt(-3f);
+        PutPlayerAt(-3f, -0.675f);
         Play("E E");
         PutPlayerAt(-3.5f);
-        PutPlayerAt(-3f);
+        PutPlayerAt(-3f, -0.675f);
         Assert.True(Dialogue.dialogueBox.activeSelf);
     }
 

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, Space, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Space, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0
     }
 
@@ -30,7 +30,6 @@ namespace UnityEngine
         internal static double now;
 
         public static float deltaTime { get; internal set; }
-        public static float time => (float)now;
     }
 
     public enum LogType
@@ -120,11 +119,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -144,7 +139,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
