@@ -18,7 +18,6 @@ public class PlayerFakeJump : MonoBehaviour
     [Header("Платформы")]
     [Tooltip("Высота спрайта, когда игрок стоит на платформе (комод, стол, шкаф).")]
     public float platformHeight = 0.35f;
-    public string platformTag = "Platform";
 
     public bool isGrounded = true;
 
@@ -86,11 +85,11 @@ public class PlayerFakeJump : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag(platformTag)) platformsBelow++;
+        if (other.CompareTag("Platform")) platformsBelow++;
     }
 
     void OnTriggerExit2D(Collider2D other)
     {
-        if (other.CompareTag(platformTag)) platformsBelow--;
+        if (other.CompareTag("Platform")) platformsBelow--;
     }
 }
