@@ -29,12 +29,6 @@ public class PlayerFakeJump : MonoBehaviour
 
     void Start()
     {
-        if (spriteTransform == null)
-        {
-            SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();
-            if (sr != null) spriteTransform = sr.transform;
-        }
-
         if (spriteTransform != null) spriteBaseY = spriteTransform.localPosition.y;
     }
 
