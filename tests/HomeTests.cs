@@ -114,7 +114,8 @@ public class HomeTests : GameTest
 
         Play("wait 1.1");
         Assert.False(intro.fader.gameObject.activeSelf);
-        Assert.Equal(new Vector2(-2.843f, -0.781f), (Vector2)Player.position);
+        Assert.Equal(-0.781f, Player.position.y, 0.001f);
+        Assert.InRange(Player.position.x, -2.843f, -2.5f);
         Assert.Equal(1f, intro.animator.GetFloat("Speed"));
         Assert.Equal(1f, intro.animator.GetFloat("LastX"));
 

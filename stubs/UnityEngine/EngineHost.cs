@@ -384,7 +384,13 @@ namespace UnityEngine
 
             if (!more)
             {
+                // A coroutine waiting on this one goes on in the same frame.
                 routine.done = true;
+                foreach (Coroutine waiting in routines.ToArray())
+                {
+                    if (!waiting.done && waiting.current == routine)
+                        Step(waiting);
+                }
                 return;
             }
 
