@@ -141,13 +141,13 @@ public class BedroomTests : GameTest
         TMP_Dropdown withPlaceholder = null;
         Build(() =>
         {
-            DropdownSample sample = New("DropdownSample").AddComponent<DropdownSample>();
-            text = New("Text").AddComponent<TextMeshProUGUI>();
-            plain = New("Dropdown").AddComponent<TMP_Dropdown>();
-            withPlaceholder = New("DropdownWithPlaceholder").AddComponent<TMP_Dropdown>();
+            DropdownSample sample = Scenes.Obj("DropdownSample").AddComponent<DropdownSample>();
+            text = Scenes.Obj("Text").AddComponent<TextMeshProUGUI>();
+            plain = Scenes.Obj("Dropdown").AddComponent<TMP_Dropdown>();
+            withPlaceholder = Scenes.Obj("DropdownWithPlaceholder").AddComponent<TMP_Dropdown>();
             foreach ((string field, object value) in new (string, object)[] { ("text", text), ("dropdownWithoutPlaceholder", plain), ("dropdownWithPlaceholder", withPlaceholder) })
                 typeof(DropdownSample).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(sample, value);
-            New("Button").AddComponent<Button>().onClick.AddListener(sample.OnButtonClick);
+            Scenes.Obj("Button").AddComponent<Button>().onClick.AddListener(sample.OnButtonClick);
         });
 
         plain.value = 1;

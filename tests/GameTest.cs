@@ -79,25 +79,6 @@ public abstract class GameTest : IDisposable
     /// <summary>The part of the text the player can read now.</summary>
     protected static string Shown(TextMeshProUGUI text)
     {
-        if (!text.gameObject.activeInHierarchy)
-            return "";
-
-        string parsed = text.GetParsedText();
-        return parsed.Substring(0, Math.Min(parsed.Length, text.maxVisibleCharacters));
-    }
-
-    protected static GameObject New(string name, float x = 0f, float y = 0f)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.position = new Vector3(x, y, 0f);
-        return go;
-    }
-
-    protected static BoxCollider2D Trigger(GameObject go, float width = 1f, float height = 1f)
-    {
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(width, height);
-        return box;
+        return text.gameObject.activeInHierarchy ? Program.Shown(text) : "";
     }
 }

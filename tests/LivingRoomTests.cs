@@ -68,21 +68,21 @@ public class LivingRoomTests : GameTest
         LivingRoomController controller = null;
         Build(() =>
         {
-            GameObject player = New("Player");
+            GameObject player = Scenes.Obj("Player");
             player.tag = "Player";
-            GameObject camera = New("Main Camera", 0f, 0.157f);
+            GameObject camera = Scenes.Obj("Main Camera", 0f, 0.157f);
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            DialogueManager dialogue = New("DialogueManager").AddComponent<DialogueManager>();
-            dialogue.dialogueBox = New("DialogueBox");
-            dialogue.textDisplay = New("DialogueText").AddComponent<TextMeshProUGUI>();
-            dialogue.portraitImage = New("DialogueImage").AddComponent<Image>();
-            controller = New("LivingRoomController").AddComponent<LivingRoomController>();
+            DialogueManager dialogue = Scenes.Obj("DialogueManager").AddComponent<DialogueManager>();
+            dialogue.dialogueBox = Scenes.Obj("DialogueBox");
+            dialogue.textDisplay = Scenes.Obj("DialogueText").AddComponent<TextMeshProUGUI>();
+            dialogue.portraitImage = Scenes.Obj("DialogueImage").AddComponent<Image>();
+            controller = Scenes.Obj("LivingRoomController").AddComponent<LivingRoomController>();
             controller.playerMove = player.AddComponent<PlayerMovement>();
-            controller.fatherHuman = New("Father_Human");
-            controller.fatherMonster = New("Father_Monster");
+            controller.fatherHuman = Scenes.Obj("Father_Human");
+            controller.fatherMonster = Scenes.Obj("Father_Monster");
             controller.monsterAnimator = controller.fatherMonster.AddComponent<Animator>();
-            controller.audioSource = New("Sfx").AddComponent<AudioSource>();
+            controller.audioSource = Scenes.Obj("Sfx").AddComponent<AudioSource>();
             controller.biteSound = new AudioClip();
         });
 
@@ -314,12 +314,12 @@ public class LivingRoomTests : GameTest
         MonsterAI monster = null;
         Build(() =>
         {
-            New("Player", 3f, 0f).tag = "Player";
-            monster = New("Father_Monster").AddComponent<MonsterAI>();
-            worlds = New("Worlds").AddComponent<WorldTransitionManager>();
-            worlds.flashCanvasGroup = New("Flash").AddComponent<CanvasGroup>();
-            worlds.normalWorld = New("NormalWorld");
-            worlds.imaginationWorld = New("ImaginationWorld");
+            Scenes.Obj("Player", 3f, 0f).tag = "Player";
+            monster = Scenes.Obj("Father_Monster").AddComponent<MonsterAI>();
+            worlds = Scenes.Obj("Worlds").AddComponent<WorldTransitionManager>();
+            worlds.flashCanvasGroup = Scenes.Obj("Flash").AddComponent<CanvasGroup>();
+            worlds.normalWorld = Scenes.Obj("NormalWorld");
+            worlds.imaginationWorld = Scenes.Obj("ImaginationWorld");
             worlds.monsterAI = monster;
         });
 

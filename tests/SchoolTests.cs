@@ -28,9 +28,7 @@ public class SchoolTests : GameTest
     public void Job24_SchoolLines_OnEntryOnce_ForBothTriggers()
     {
         LoadScene("SchoolCorridor");
-        GameObject doorLine = New("MathDoorLine", 0f, -0.7f);
-        Trigger(doorLine, 0.2f, 1f);
-        doorLine.AddComponent<SchoolMathDoorDialogueTrigger>();
+        Scenes.Zone("MathDoorLine", 0f, -0.7f, 0.2f, 1f).AddComponent<SchoolMathDoorDialogueTrigger>();
 
         Play("hold RightArrow 0.5", "wait 3");
         Assert.Equal("Plush Bear: Here we are. The maths classroom is down the corridor.", Text);
@@ -289,7 +287,7 @@ public class SchoolTests : GameTest
         Sprite[] attack = { new Sprite(), new Sprite() };
         Build(() =>
         {
-            frames = New("Caretaker_Sprite").AddComponent<DarkCorridorMonsterSpriteAnimator>();
+            frames = Scenes.Obj("Caretaker_Sprite").AddComponent<DarkCorridorMonsterSpriteAnimator>();
             frames.spriteRenderer = frames.gameObject.AddComponent<SpriteRenderer>();
             frames.spriteRenderer.enabled = false;
             (frames.idleFrames, frames.pointingFrames, frames.runningFrames, frames.attackFrames) = (idle, point, run, attack);

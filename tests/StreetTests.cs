@@ -264,12 +264,12 @@ public class StreetTests : GameTest
         PlayerCatSorting sorting = null;
         Build(() =>
         {
-            GameObject player = New("Player_Root", 0f, 0f);
+            GameObject player = Scenes.Obj("Player_Root", 0f, 0f);
             player.tag = "Player";
-            New("Player_Sprite").transform.SetParent(player.transform);
+            Scenes.Obj("Player_Sprite").transform.SetParent(player.transform);
             player.transform.GetChild(0).gameObject.AddComponent<SpriteRenderer>();
-            sorting = New("CatSorting").AddComponent<PlayerCatSorting>();
-            sorting.catTransform = New("Cat", 0f, -0.5f).transform;
+            sorting = Scenes.Obj("CatSorting").AddComponent<PlayerCatSorting>();
+            sorting.catTransform = Scenes.Obj("Cat", 0f, -0.5f).transform;
             sorting.catTransform.gameObject.AddComponent<SpriteRenderer>();
         });
 

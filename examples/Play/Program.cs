@@ -109,8 +109,7 @@ public static class Program
 
         foreach (TextMeshProUGUI text in All<TextMeshProUGUI>())
         {
-            string shown = text.GetParsedText();
-            shown = shown.Substring(0, Math.Min(shown.Length, Math.Max(text.maxVisibleCharacters, 0)));
+            string shown = Shown(text);
             if (shown.Length > 0)
                 screen.AppendLine("  " + text.name + ": " + shown.Replace("\n", " / "));
         }
@@ -119,6 +118,13 @@ public static class Program
             screen.AppendLine("  button: " + button.name);
 
         return screen.ToString();
+    }
+
+    /// <summary>The part of the text typed out so far, without its rich-text tags.</summary>
+    public static string Shown(TextMeshProUGUI text)
+    {
+        string parsed = text.GetParsedText();
+        return parsed.Substring(0, Math.Min(parsed.Length, Math.Max(text.maxVisibleCharacters, 0)));
     }
 
     static T[] All<T>()

@@ -354,16 +354,15 @@ public static class Scenes
         return movement;
     }
 
-    static DialogueManager HomeDialogue()
+    static void HomeDialogue()
     {
         DialogueManager dialogue = Obj("DialogueManager").AddComponent<DialogueManager>();
         dialogue.dialogueBox = Obj("DialogueBox");
         dialogue.textDisplay = Text("DialogueText", dialogue.dialogueBox);
         dialogue.portraitImage = Img("DialogueImage", dialogue.dialogueBox);
-        return dialogue;
     }
 
-    static StreetDialogueManager StreetDialogue()
+    static void StreetDialogue()
     {
         StreetDialogueManager dialogue = Obj("StreetDialogueManager").AddComponent<StreetDialogueManager>();
         dialogue.dialogueBox = Obj("StreetDialogueBox");
@@ -372,7 +371,6 @@ public static class Scenes
         dialogue.choicePanel = Obj("ChoicePanel");
         dialogue.yesButton = Obj("Yes", 0f, 0f, dialogue.choicePanel).AddComponent<Button>();
         dialogue.noButton = Obj("No", 0f, 0f, dialogue.choicePanel).AddComponent<Button>();
-        return dialogue;
     }
 
     static Camera MainCamera(float x, float y)
@@ -396,7 +394,7 @@ public static class Scenes
         return follow;
     }
 
-    static GameObject Obj(string name, float x = 0f, float y = 0f, GameObject parent = null)
+    public static GameObject Obj(string name, float x = 0f, float y = 0f, GameObject parent = null)
     {
         GameObject go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent.transform, false);
@@ -405,7 +403,7 @@ public static class Scenes
     }
 
     /// <summary>An object with a trigger collider of the given size around its position.</summary>
-    static GameObject Zone(string name, float x, float y, float width, float height)
+    public static GameObject Zone(string name, float x, float y, float width, float height)
     {
         GameObject go = Obj(name, x, y);
         BoxCollider2D box = go.AddComponent<BoxCollider2D>();
