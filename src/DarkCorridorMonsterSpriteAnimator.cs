@@ -40,6 +40,7 @@ public class DarkCorridorMonsterSpriteAnimator : MonoBehaviour
     private void OnEnable()
     {
         ForceVisible();
+        currentAnimation = "";
         PlayIdle();
     }
 

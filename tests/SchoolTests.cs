@@ -278,47 +278,34 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job30_MonsterFrames_IdleLoops_PointingOnceThenIdle_RunningLoops_AttackHolds_Stop()
+    public void Job30_MonsterFrames_IdleLoopsAfterTheReveal_PointingOnceThenIdle_RunningLoops_AttackHolds_Stop()
     {
-        DarkCorridorMonsterSpriteAnimator frames = null;
-        Sprite[] idle = { new Sprite(), new Sprite() };
-        Sprite[] point = { new Sprite(), new Sprite() };
-        Sprite[] run = { new Sprite(), new Sprite() };
-        Sprite[] attack = { new Sprite(), new Sprite() };
-        Build(() =>
-        {
-            frames = Scenes.Obj("Caretaker_Sprite").AddComponent<DarkCorridorMonsterSpriteAnimator>();
-            frames.spriteRenderer = frames.gameObject.AddComponent<SpriteRenderer>();
-            frames.spriteRenderer.enabled = false;
-            (frames.idleFrames, frames.pointingFrames, frames.runningFrames, frames.attackFrames) = (idle, point, run, attack);
-        });
+        ReachStage3();
+        PutPlayerAt(3f);
+        DarkCorridorMonsterSpriteAnimator frames = Find<DarkCorridorMonsterSpriteAnimator>();
         SpriteRenderer sprite = frames.spriteRenderer;
         Assert.True(sprite.enabled);
         Assert.Equal(999, sprite.sortingOrder);
-        Assert.Same(idle[0], sprite.sprite);
+        Assert.Equal("Idle1", sprite.sprite.name);
         Play("wait 0.15");
-        Assert.Same(idle[1], sprite.sprite);
+        Assert.Equal("Idle2", sprite.sprite.name);
         Play("wait 0.12");
-        Assert.Same(idle[0], sprite.sprite);
+        Assert.Equal("Idle1", sprite.sprite.name);
 
-        frames.PlayPointing();
-        Assert.Same(point[0], sprite.sprite);
+        Play("call Caretaker_Sprite PlayPointing");
+        Assert.Equal("Point1", sprite.sprite.name);
+        Play("wait 0.08");
+        Assert.Equal("Point2", sprite.sprite.name);
         Play("wait 0.1");
-        Assert.Same(point[1], sprite.sprite);
-        Play("wait 0.1");
-        Assert.Same(idle[0], sprite.sprite);
+        Assert.Equal("Idle1", sprite.sprite.name);
 
-        frames.PlayRunning();
-        Play("wait 0.1", "wait 0.1");
-        Assert.Same(run[0], sprite.sprite);
+        Play("call Caretaker_Sprite PlayRunning", "wait 0.08", "wait 0.08");
+        Assert.Equal("Run1", sprite.sprite.name);
 
-        frames.PlayAttack();
-        Play("wait 1");
-        Assert.Same(attack[1], sprite.sprite);
+        Play("call Caretaker_Sprite PlayAttack", "wait 1");
+        Assert.Equal("Attack2", sprite.sprite.name);
 
-        frames.PlayIdle();
-        frames.StopAnimation();
-        Play("wait 0.5");
-        Assert.Same(idle[0], sprite.sprite);
+        Play("call Caretaker_Sprite PlayIdle", "call Caretaker_Sprite StopAnimation", "wait 0.5");
+        Assert.Equal("Idle1", sprite.sprite.name);
     }
 }
