@@ -18,7 +18,7 @@ public class SchoolTests : GameTest
     {
         LoadScene("DarkCorridor");
         Play("wait 3", "E E");
-        PutPlayerAt(-3f);
+        PutPlayerAt(-6f);
         Play("E", "wait 4", "E E");
         PutPlayerAt(1f);
         Play("wait 1", "E", "wait 3", "E");
@@ -155,16 +155,16 @@ public class SchoolTests : GameTest
     {
         Load("DarkCorridor");
         DarkCorridorIntro intro = Find<DarkCorridorIntro>();
-        Play("wait 0.75");
+        Play("hold LeftArrow 0.75");
         Assert.Equal(0.5f, intro.fadeCanvasGroup.alpha, 0.05f);
-        Play("wait 1.2", "wait 0.3");
+        Play("hold LeftArrow 0.25", "E", "wait 1");
         Assert.Equal(0f, intro.fadeCanvasGroup.alpha);
         Assert.True(Dialogue.dialogueBox.activeSelf);
         Play("E");
         Assert.StartsWith("Plush Bear: Nobody even woke us up... and it’s already dark outside.", Text);
         Play("E");
 
-        PutPlayerAt(-3f);
+        PutPlayerAt(-6f);
         Play("E");
         Assert.True(Find<DarkCorridorLockedExitTrigger>().lockedDoorAudio.isPlaying);
         Assert.StartsWith("P", Text);

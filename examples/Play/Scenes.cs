@@ -246,7 +246,8 @@ public static class Scenes
         intro.plushBearSprite = bear;
         intro.fadeCanvasGroup = Fade("CorridorFade", 1f);
 
-        GameObject locked = Zone("LockedExit", -3.0f, -0.7f, 0.4f, 1f);
+        // Far enough that a player walking straight there meets the intro's line first.
+        GameObject locked = Zone("LockedExit", -6.0f, -0.7f, 0.4f, 1f);
         DarkCorridorLockedExitTrigger lockedExit = locked.AddComponent<DarkCorridorLockedExitTrigger>();
         lockedExit.plushBearSprite = bear;
         lockedExit.lockedDoorAudio = locked.AddComponent<AudioSource>();
