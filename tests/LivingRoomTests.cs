@@ -1,7 +1,6 @@
 using LivingRoom;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jobs 8-17: the living room.</summary>
@@ -10,9 +9,9 @@ public class LivingRoomTests : GameTest
     private static DialogueManager Home => Find<DialogueManager>();
 
     /// <summary>Plays the father reveal up to the sneaking part.</summary>
-    private static void FinishReveal()
+    private static void FinishReveal(string scene = "LivingRoom")
     {
-        Load("LivingRoom");
+        Load(scene);
         Play("wait 0.1");
         Until(() => Home.dialogueBox.activeSelf);
         Play("Space Space");
@@ -65,32 +64,12 @@ public class LivingRoomTests : GameTest
     [Fact]
     public void Job9_LivingRoomController_SameReveal_ThenOneBiteLoadsTheEndOfTheDemo()
     {
-        LivingRoomController controller = null;
-        Build(() =>
-        {
-            GameObject player = Scenes.Obj("Player");
-            player.tag = "Player";
-            GameObject camera = Scenes.Obj("Main Camera", 0f, 0.157f);
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            DialogueManager dialogue = Scenes.Obj("DialogueManager").AddComponent<DialogueManager>();
-            dialogue.dialogueBox = Scenes.Obj("DialogueBox");
-            dialogue.textDisplay = Scenes.Obj("DialogueText").AddComponent<TextMeshProUGUI>();
-            dialogue.portraitImage = Scenes.Obj("DialogueImage").AddComponent<Image>();
-            controller = Scenes.Obj("LivingRoomController").AddComponent<LivingRoomController>();
-            controller.playerMove = player.AddComponent<PlayerMovement>();
-            controller.fatherHuman = Scenes.Obj("Father_Human");
-            controller.fatherMonster = Scenes.Obj("Father_Monster");
-            controller.monsterAnimator = controller.fatherMonster.AddComponent<Animator>();
-            controller.audioSource = Scenes.Obj("Sfx").AddComponent<AudioSource>();
-            controller.biteSound = new AudioClip();
-        });
-
-        Play("wait 0.1");
-        controller.StartBiteSequence();
+        Load("LivingRoomDemo");
+        LivingRoomController controller = Find<LivingRoomController>();
+        Play("wait 0.1", "call LivingRoomController StartBiteSequence");
         Assert.False(controller.monsterAnimator.GetBool("Bite"));
         Until(() => Home.dialogueBox.activeSelf);
-        Assert.Equal(0f, controller.mainCamera.transform.position.x, 0.01f);
+        Assert.Equal(-0.686f, controller.mainCamera.transform.position.x, 0.01f);
         Play("Space Space");
         Until(() => Home.dialogueBox.activeSelf);
         Assert.True(controller.fatherMonster.activeSelf);
@@ -98,15 +77,15 @@ public class LivingRoomTests : GameTest
         Until(() => controller.playerMove.speed == 0.8f);
         Assert.True(controller.playerMove.enabled);
 
-        controller.StartBiteSequence();
+        Play("call LivingRoomController StartBiteSequence");
         Assert.True(controller.monsterAnimator.GetBool("Bite"));
         Assert.True(controller.audioSource.isPlaying);
         Assert.False(controller.playerMove.enabled);
         controller.monsterAnimator.ResetTrigger("Bite");
-        controller.StartBiteSequence();
+        Play("call LivingRoomController StartBiteSequence");
         Assert.False(controller.monsterAnimator.GetBool("Bite"));
         Play("wait 2.4");
-        Assert.Equal("Test", Scene);
+        Assert.Equal("LivingRoomDemo", Scene);
         Play("wait 0.2");
         Assert.Equal("EndOfTheDemo", Scene);
     }
@@ -310,22 +289,10 @@ public class LivingRoomTests : GameTest
     [Fact]
     public void Job15_WorldTransitionManager_SwapsTheWorldsBehindTheFullFlash_AndTellsTheMonster()
     {
-        WorldTransitionManager worlds = null;
-        MonsterAI monster = null;
-        Build(() =>
-        {
-            Scenes.Obj("Player", 3f, 0f).tag = "Player";
-            monster = Scenes.Obj("Father_Monster").AddComponent<MonsterAI>();
-            worlds = Scenes.Obj("Worlds").AddComponent<WorldTransitionManager>();
-            worlds.flashCanvasGroup = Scenes.Obj("Flash").AddComponent<CanvasGroup>();
-            worlds.normalWorld = Scenes.Obj("NormalWorld");
-            worlds.imaginationWorld = Scenes.Obj("ImaginationWorld");
-            worlds.monsterAI = monster;
-        });
-
-        Play("wait 0.1");
-        worlds.ForceExitLava();
-        Play("wait 1");
+        FinishReveal("LivingRoomDemo");
+        WorldTransitionManager worlds = Find<WorldTransitionManager>();
+        Transform monster = Find<MonsterAI>().transform;
+        Play("call WorldTransition ForceExitLava", "wait 1");
         Assert.True(worlds.normalWorld.activeSelf);
         Assert.Equal(0f, worlds.flashCanvasGroup.alpha);
 
@@ -336,15 +303,14 @@ public class LivingRoomTests : GameTest
         Assert.False(worlds.normalWorld.activeSelf);
         Assert.True(worlds.imaginationWorld.activeSelf);
         Assert.Equal(1f, worlds.flashCanvasGroup.alpha);
-        Assert.True(monster.transform.position.x > 0f);
+        Assert.True(monster.position.x < 2.343f);
 
         Until(() => worlds.flashCanvasGroup.alpha == 0f);
-        Play("wait 0.1");
-        worlds.ForceExitLava();
+        Play("wait 0.1", "call WorldTransition ForceExitLava");
         Until(() => worlds.normalWorld.activeSelf);
-        float x = monster.transform.position.x;
+        float x = monster.position.x;
         Play("wait 1");
-        Assert.Equal(x, monster.transform.position.x);
+        Assert.Equal(x, monster.position.x);
         Assert.False(worlds.imaginationWorld.activeSelf);
     }
 

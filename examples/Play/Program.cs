@@ -88,7 +88,7 @@ public static class Program
             EngineHost.Frame(FrameTime);
     }
 
-    /// <summary>The scene, the player's position, each visible text, the buttons shown and the fade.</summary>
+    /// <summary>The scene, the player's and a shown monster's positions, each visible text, the buttons shown and the fade.</summary>
     public static string Screen()
     {
         StringBuilder screen = new StringBuilder();
@@ -96,6 +96,9 @@ public static class Program
         screen.Append("[" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "]");
         if (player != null)
             screen.Append(" player " + (Vector2)player.transform.position);
+        MonsterAI monster = UnityEngine.Object.FindFirstObjectByType<MonsterAI>();
+        if (monster != null)
+            screen.Append(" monster " + (Vector2)monster.transform.position);
 
         float fade = 0f;
         foreach (CanvasGroup group in All<CanvasGroup>())

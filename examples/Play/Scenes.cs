@@ -12,7 +12,8 @@ public static class Scenes
 {
     public static readonly string[] BuildOrder =
     {
-        "Intro", "Corridor", "LivingRoom", "Street", "SchoolCorridor", "DarkCorridor", "Bedroom", "Credits", "EndOfTheDemo"
+        "Intro", "Corridor", "LivingRoom", "Street", "SchoolCorridor", "DarkCorridor", "Bedroom", "Credits", "EndOfTheDemo",
+        "LivingRoomDemo"
     };
 
     public static void Register()
@@ -20,7 +21,7 @@ public static class Scenes
         if (Application.CanStreamedLevelBeLoaded("Intro"))
             return;
 
-        Action[] builders = { Intro, Corridor, LivingRoom, Street, SchoolCorridor, DarkCorridor, Bedroom, Empty, Empty };
+        Action[] builders = { Intro, Corridor, LivingRoom, Street, SchoolCorridor, DarkCorridor, Bedroom, Empty, Empty, LivingRoomDemo };
         for (int i = 0; i < BuildOrder.Length; i++)
             EngineHost.AddScene(BuildOrder[i], builders[i]);
     }
@@ -332,6 +333,36 @@ public static class Scenes
 
     static void Empty()
     {
+    }
+
+    // ---- Scene 9: the older living room, its reveal and the world switch ----
+
+    static void LivingRoomDemo()
+    {
+        PlayerMovement player = Player(-1.2f, -0.6f);
+        Camera camera = MainCamera(-0.686f, 0.157f);
+        HomeDialogue();
+
+        GameObject human = Obj("Father_Human", 2.343f, -0.5f);
+        human.AddComponent<SpriteRenderer>();
+        GameObject monster = Obj("Father_Monster", 2.343f, -0.5f);
+        monster.AddComponent<SpriteRenderer>();
+
+        LivingRoomController controller = Obj("LivingRoomController").AddComponent<LivingRoomController>();
+        controller.mainCamera = camera;
+        controller.playerMove = player;
+        controller.fatherHuman = human;
+        controller.fatherMonster = monster;
+        controller.monsterAnimator = Animated(monster, ("Bite", AnimatorControllerParameterType.Trigger));
+        controller.bearPortrait = Blank("BearPortrait");
+        controller.audioSource = Obj("Sfx").AddComponent<AudioSource>();
+        controller.biteSound = new AudioClip { name = "Bite" };
+
+        WorldTransitionManager worlds = Obj("WorldTransition").AddComponent<WorldTransitionManager>();
+        worlds.flashCanvasGroup = Fade("Flash", 0f);
+        worlds.normalWorld = Obj("NormalWorld");
+        worlds.imaginationWorld = Obj("ImaginationWorld");
+        worlds.monsterAI = monster.AddComponent<MonsterAI>();
     }
 
     // ---- Pieces several scenes share ----
