@@ -117,6 +117,18 @@ public class BedroomTests : GameTest
     }
 
     [Fact]
+    public void PlayerCatSorting_WhoeverStandsLowerIsDrawnInFront()
+    {
+        GameFlags.SetCatPetted(true);
+        FinishBedroomIntro();
+        SpriteRenderer player = Player.GetComponentInChildren<SpriteRenderer>();
+        SpriteRenderer cat = Obj("CatBedroom").GetComponent<SpriteRenderer>();
+        Assert.Equal((490, 486), (player.sortingOrder, cat.sortingOrder));
+        PutPlayerAt(-1.5f, -0.6f);
+        Assert.Equal((486, 490), (player.sortingOrder, cat.sortingOrder));
+    }
+
+    [Fact]
     public void Job33_PhoneNumberValidator_BuildsTheNumberFromDigits_RefusesAnythingElse()
     {
         TMP_PhoneNumberValidator validator = new TMP_PhoneNumberValidator();

@@ -257,26 +257,4 @@ public class StreetTests : GameTest
         PutPlayerAt(0.3f);
         Assert.Equal((488, 486), (player.sortingOrder, cat.sortingOrder));
     }
-
-    [Fact]
-    public void PlayerCatSorting_WhoeverStandsLowerIsDrawnInFront()
-    {
-        PlayerCatSorting sorting = null;
-        Build(() =>
-        {
-            GameObject player = Scenes.Obj("Player_Root", 0f, 0f);
-            player.tag = "Player";
-            Scenes.Obj("Player_Sprite").transform.SetParent(player.transform);
-            player.transform.GetChild(0).gameObject.AddComponent<SpriteRenderer>();
-            sorting = Scenes.Obj("CatSorting").AddComponent<PlayerCatSorting>();
-            sorting.catTransform = Scenes.Obj("Cat", 0f, -0.5f).transform;
-            sorting.catTransform.gameObject.AddComponent<SpriteRenderer>();
-        });
-
-        Play("wait 0.1");
-        Assert.Equal((486, 490), (sorting.playerRenderer.sortingOrder, sorting.catRenderer.sortingOrder));
-        Player.position = new Vector3(0f, -1f, 0f);
-        Play("wait 0.1");
-        Assert.Equal((490, 486), (sorting.playerRenderer.sortingOrder, sorting.catRenderer.sortingOrder));
-    }
 }

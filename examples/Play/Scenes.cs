@@ -322,13 +322,18 @@ public static class Scenes
         pickup.noteSprite = Blank("NotePortrait");
         pickup.annelinSprite = intro.annelinSprite;
 
-        // The player is switched off while the intro runs, so the door gets its links here.
+        // The player is switched off while the intro runs, so the door and the sorting get their links here.
         BedroomEndDoorTrigger door = Zone("BedroomDoor", 2.5f, -0.7f, 0.4f, 1f).AddComponent<BedroomEndDoorTrigger>();
         door.fadeCanvasGroup = Fade("EndFade", 0f);
         door.playerRoot = player.transform;
         door.playerMovement = player;
         door.playerJump = player.GetComponent<PlayerFakeJump>();
         door.playerAnimator = player.animator;
+
+        PlayerCatSorting sorting = Obj("PlayerCatSorting").AddComponent<PlayerCatSorting>();
+        sorting.playerRoot = player.transform;
+        sorting.playerRenderer = player.animator.GetComponent<SpriteRenderer>();
+        sorting.catTransform = cat.transform;
     }
 
     static void Empty()
