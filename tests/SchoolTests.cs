@@ -141,9 +141,9 @@ public class SchoolTests : GameTest
 
         LoadScene("SchoolCorridor");
         SceneFadeController fade = Find<SceneFadeController>();
-        fade.InstantBlackThenLoadScene("DarkCorridor", 0.5f);
+        Play("wait 1", "call SceneFade InstantBlackThenLoadScene DarkCorridor 0.5");
         Assert.Equal(1f, fade.fadeCanvasGroup.alpha);
-        fade.InstantBlackThenLoadScene("Bedroom", 0f);
+        Play("call SceneFade InstantBlackThenLoadScene Bedroom 0");
         Play("wait 0.4");
         Assert.Equal("SchoolCorridor", Scene);
         Play("wait 0.2");

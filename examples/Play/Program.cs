@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using System.Collections.Generic;
 using System.Text;
 using TMPro;
@@ -14,6 +15,7 @@ using UnityEngine.UI;
 ///   wait 1.5            seconds with no input
 ///   click Yes           a click on the UI button of that name
 ///   call HugTutorial StartHugTutorial   a public method a scene event would call
+///   call SceneFade LoadSceneWithFade DarkCorridor   the same, with its arguments
 /// After each step it prints what the screen shows.
 /// </summary>
 public static class Program
@@ -64,7 +66,7 @@ public static class Program
             case "call":
                 GameObject target = GameObject.Find(words[1]);
                 if (target != null)
-                    Call(target, words[2]);
+                    Call(target, words[2], words[3..]);
                 else
                     Console.WriteLine("no object " + words[1]);
                 Run(FrameTime);
@@ -141,13 +143,28 @@ public static class Program
         return found.ToArray();
     }
 
-    static void Call(GameObject target, string method)
+    /// <summary>Calls the method that takes as many parameters as there are words, each word read as its type.</summary>
+    static void Call(GameObject target, string method, string[] words)
     {
+        bool called = false;
         foreach (MonoBehaviour script in target.GetComponentsInChildren<MonoBehaviour>())
         {
-            if (script.gameObject == target)
-                script.GetType().GetMethod(method, Type.EmptyTypes)?.Invoke(script, null);
+            if (script.gameObject != target)
+                continue;
+
+            foreach (MethodInfo info in script.GetType().GetMethods())
+            {
+                ParameterInfo[] parameters = info.GetParameters();
+                if (info.Name != method || parameters.Length != words.Length)
+                    continue;
+
+                info.Invoke(script, Array.ConvertAll(parameters, p => Convert.ChangeType(words[p.Position], p.ParameterType, CultureInfo.InvariantCulture)));
+                called = true;
+            }
         }
+
+        if (!called)
+            Console.WriteLine("no method " + method + " with " + words.Length + " argument(s) on " + target.name);
     }
 
     static float Seconds(string word) => float.Parse(word, CultureInfo.InvariantCulture);
