@@ -157,8 +157,9 @@ public class IntroCutscene : MonoBehaviour
             index++;
             typingCoroutine = StartCoroutine(TypeSentence());
         }
-        else
+        else if (dialogueBox.activeSelf)
         {
+            // LoadNextScene hides the box, so a click during the fade starts no second one.
             StartCoroutine(LoadNextScene());
         }
     }
@@ -176,6 +177,6 @@ public class IntroCutscene : MonoBehaviour
             yield return null;
         }
 
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(nextSceneName);
     }
 }

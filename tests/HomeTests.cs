@@ -40,7 +40,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void IntroCutscene_ClickWhileTypingShowsTheLineWhole_AndWithoutClickStartsAfterTheDelay()
+    public void IntroCutscene_ClickWhileTypingShowsTheLineWhole_AndWithoutClickStartsAfterTheDelay_ThenLoadsTheNamedScene()
     {
         Load("Intro");
         IntroCutscene cutscene = Find<IntroCutscene>();
@@ -55,6 +55,10 @@ public class HomeTests : GameTest
         Assert.Contains("the alarm is ringing", cutscene.textDisplay.text);
         Play("wait 1");
         Assert.Contains("the alarm is ringing", cutscene.textDisplay.text);
+
+        cutscene.nextSceneName = "Street";
+        Play("Mouse0", "Mouse0", "Mouse0", "wait 1.2");
+        Assert.Equal("Street", Scene);
     }
 
     [Fact]
