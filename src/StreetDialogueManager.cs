@@ -227,7 +227,7 @@ public class StreetDialogueManager : MonoBehaviour
             () =>
             {
                 // EndDialogue has just handed control back, so it is taken away again while the
-                // buttons are up.
+                // buttons are up; a click gives it back before its callback, as EndDialogue does.
                 SetPlayerControl(false);
 
                 if (choicePanel != null)
@@ -241,12 +241,14 @@ public class StreetDialogueManager : MonoBehaviour
                 yesButton.onClick.AddListener(() =>
                 {
                     choicePanel.SetActive(false);
+                    SetPlayerControl(true);
                     onYes?.Invoke();
                 });
 
                 noButton.onClick.AddListener(() =>
                 {
                     choicePanel.SetActive(false);
+                    SetPlayerControl(true);
                     onNo?.Invoke();
                 });
             },

@@ -53,6 +53,7 @@ public class StreetTests : GameTest
         Play("click No");
         Assert.Equal((0, 1), (yes, no));
         Assert.False(Dialogue.choicePanel.activeSelf);
+        Assert.True(movement.enabled);
     }
 
     [Fact]
