@@ -81,10 +81,11 @@ public class DarkCorridorMonsterSpriteAnimator : MonoBehaviour
             return;
         }
 
-        // Without idle frames, a still first frame stands in, still marked "Idle" so the guard
-        // above applies.
+        // Without idle frames, the playing animation stops and a still first frame stands in, still
+        // marked "Idle" so the guard above applies.
         if (pointingFrames != null && pointingFrames.Length > 0)
         {
+            StopCurrentAnimation();
             SetSprite(pointingFrames[0]);
             currentAnimation = "Idle";
             return;
@@ -92,6 +93,7 @@ public class DarkCorridorMonsterSpriteAnimator : MonoBehaviour
 
         if (runningFrames != null && runningFrames.Length > 0)
         {
+            StopCurrentAnimation();
             SetSprite(runningFrames[0]);
             currentAnimation = "Idle";
         }

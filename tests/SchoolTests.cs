@@ -307,5 +307,9 @@ public class SchoolTests : GameTest
 
         Play("call Caretaker_Sprite PlayIdle", "call Caretaker_Sprite StopAnimation", "wait 0.5");
         Assert.Equal("Idle1", sprite.sprite.name);
+
+        frames.idleFrames = null;
+        Play("call Caretaker_Sprite PlayRunning", "call Caretaker_Sprite PlayIdle", "wait 0.2");
+        Assert.Equal("Point1", sprite.sprite.name);
     }
 }
