@@ -31,7 +31,8 @@ public class DoorExit : MonoBehaviour
 
     void Update() {
         if (canExit && Input.GetKeyDown(interactionKey)) {
-            // Each press starts another LeaveScene while the player is still in the trigger.
+            // Cleared so a second press during the fade does not start another LeaveScene.
+            canExit = false;
             StartCoroutine(LeaveScene());
         }
     }
