@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 31-34: the bedroom, the text-input samples and the flags; and the whole game.</summary>
+/// <summary>The bedroom, the text-input samples and the flags; and the whole game.</summary>
 public class BedroomTests : GameTest
 {
 
@@ -19,7 +19,7 @@ public class BedroomTests : GameTest
     }
 
     [Fact]
-    public void Job31_WakingUp_ResetsTheFlags_FadesIn_SixLines_ThenSwapsTheBedSpriteForThePlayer()
+    public void WakingUp_ResetsTheFlags_FadesIn_SixLines_ThenSwapsTheBedSpriteForThePlayer()
     {
         GameFlags.SetCatPetted(true);
         BedroomSceneState.Note8Read = true;
@@ -75,7 +75,7 @@ public class BedroomTests : GameTest
     }
 
     [Fact]
-    public void Job32_BedroomEnding_CatMeows_Note8ThenThreeLines_TheDoorRefusedUntilThenLoadsTheCredits()
+    public void BedroomEnding_CatMeows_Note8ThenThreeLines_TheDoorRefusedUntilThenLoadsTheCredits()
     {
         GameFlags.SetCatPetted(true);
         FinishBedroomIntro();
@@ -129,7 +129,7 @@ public class BedroomTests : GameTest
     }
 
     [Fact]
-    public void Job33_PhoneNumberValidator_BuildsTheNumberFromDigits_RefusesAnythingElse()
+    public void PhoneNumberValidator_BuildsTheNumberFromDigits_RefusesAnythingElse()
     {
         TMP_PhoneNumberValidator validator = new TMP_PhoneNumberValidator();
         string text = "";
@@ -172,7 +172,7 @@ public class BedroomTests : GameTest
     }
 
     [Fact]
-    public void Job34_GameFlagsResetAll_ClearsCatPetted_AlsoAfterARestart()
+    public void GameFlagsResetAll_ClearsCatPetted_AlsoAfterARestart()
     {
         GameFlags.SetCatPetted(true);
         GameFlags.ResetAll();

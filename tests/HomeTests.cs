@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1-7: the opening cutscene and the home corridor.</summary>
+/// <summary>The opening cutscene and the home corridor.</summary>
 public class HomeTests : GameTest
 {
     /// <summary>Plays the corridor walk and the bear's first two lines.</summary>
@@ -14,7 +14,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job1_IntroCutscene_TypesColouredLinesWithPortrait_ThenFadesTheAlarmAndLoadsIndex1()
+    public void IntroCutscene_TypesColouredLinesWithPortrait_ThenFadesTheAlarmAndLoadsTheCorridor()
     {
         Load("Intro");
         IntroCutscene cutscene = Find<IntroCutscene>();
@@ -62,7 +62,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job2_DialogueManager_TypesLocksControl_CompletesAdvancesAndGivesControlBack()
+    public void DialogueManager_TypesLocksControl_CompletesAdvancesAndGivesControlBack()
     {
         Load("Corridor");
         DialogueManager dialogue = Find<DialogueManager>();
@@ -107,7 +107,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job3_CorridorIntro_FadesIn_WalksThroughTheThreePoints_ThenStartsTheTutorial()
+    public void CorridorIntro_FadesIn_WalksThroughTheThreePoints_ThenStartsTheTutorial()
     {
         Load("Corridor");
         CorridorIntro intro = Find<CorridorIntro>();
@@ -129,7 +129,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job4_Tutorial_HintOnTheDresser_KeysCollected_GrandmaCloud_ThenTheBearsLastLine()
+    public void Tutorial_HintOnTheDresser_KeysCollected_GrandmaCloud_ThenTheBearsLastLine()
     {
         FinishCorridorIntro();
         DialogueManager dialogue = Find<DialogueManager>();
@@ -171,7 +171,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job5_PlayerMovement_ArrowsAndWasdMoveAtSpeed_SetSpeedAndLastX_DisabledDoesNotMove()
+    public void PlayerMovement_ArrowsAndWasdMoveAtSpeed_SetSpeedAndLastX_DisabledDoesNotMove()
     {
         Load("Street");
         PlayerMovement movement = Find<PlayerMovement>();
@@ -191,7 +191,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job6_PlayerFakeJump_JumpsLandsOnThePlatformAndFallsWhenLeavingIt()
+    public void PlayerFakeJump_JumpsLandsOnThePlatformAndFallsWhenLeavingIt()
     {
         FinishCorridorIntro();
         PlayerFakeJump jump = Find<PlayerFakeJump>();
@@ -232,7 +232,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Job7_DoorExit_FInsideLocksControlFadesInAndLoadsTheLivingRoom()
+    public void DoorExit_FInsideLocksControlFadesInAndLoadsTheLivingRoom()
     {
         FinishCorridorIntro();
         Play("F", "hold RightArrow 1.5", "wait 0.1");

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8-17: the living room.</summary>
+/// <summary>The living room.</summary>
 public class LivingRoomTests : GameTest
 {
     private static DialogueManager Home => Find<DialogueManager>();
@@ -31,7 +31,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job8_LivingRoomIntro_PansToTheFather_RevealsTheMonster_ThenGivesSneakingControl()
+    public void LivingRoomIntro_PansToTheFather_RevealsTheMonster_ThenGivesSneakingControl()
     {
         Load("LivingRoom");
         LivingRoomIntro intro = Find<LivingRoomIntro>();
@@ -62,7 +62,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job9_LivingRoomController_SameReveal_ThenOneBiteLoadsTheEndOfTheDemo()
+    public void LivingRoomController_SameReveal_ThenOneBiteLoadsTheEndOfTheDemo()
     {
         Load("LivingRoomDemo");
         LivingRoomController controller = Find<LivingRoomController>();
@@ -91,7 +91,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job10_PlayerStatsUI_DrainsTheBar_LoseLifeFlashesTheHeart_EmptySanityStartsTheBite()
+    public void PlayerStatsUI_DrainsTheBar_LoseLifeFlashesTheHeart_EmptySanityStartsTheBite()
     {
         FinishReveal();
         PlayerStatsUI stats = PlayerStatsUI.Instance;
@@ -142,7 +142,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job11_PlayerDamageEffect_FlashesAtHalfAlphaForTheDuration_IgnoringHitsMeanwhile()
+    public void PlayerDamageEffect_FlashesAtHalfAlphaForTheDuration_IgnoringHitsMeanwhile()
     {
         FinishReveal();
         PlayerDamageEffect effect = PlayerDamageEffect.Instance;
@@ -162,7 +162,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job12_BiteTrigger_AGroundedPlayerInsideLoses30Sanity_WithTheBiteAndTheFlash()
+    public void BiteTrigger_AGroundedPlayerInsideLoses30Sanity_WithTheBiteAndTheFlash()
     {
         FinishReveal();
         PlayerStatsUI stats = PlayerStatsUI.Instance;
@@ -201,7 +201,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job13_Panic_RespawnsInThePanicPose_TypingTheWordCalmsHerDown()
+    public void Panic_RespawnsInThePanicPose_TypingTheWordCalmsHerDown()
     {
         CalmDownManager calm = Panic();
         Assert.Equal(new Vector2(-1.5f, -0.6f), (Vector2)Player.position);
@@ -246,7 +246,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job14_LavaWorld_IOnTheCabinet_ShowsLavaAndTheLine_TheMonsterChases_LavaTakesALife()
+    public void LavaWorld_IOnTheCabinet_ShowsLavaAndTheLine_TheMonsterChases_LavaTakesALife()
     {
         FinishReveal();
         ImaginationManager imagination = ImaginationManager.Instance;
@@ -287,7 +287,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job15_WorldTransitionManager_SwapsTheWorldsBehindTheFullFlash_AndTellsTheMonster()
+    public void WorldTransitionManager_SwapsTheWorldsBehindTheFullFlash_AndTellsTheMonster()
     {
         FinishReveal("LivingRoomDemo");
         WorldTransitionManager worlds = Find<WorldTransitionManager>();
@@ -315,7 +315,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job16_HugTutorial_HoldingXRefillsSanity_ThenTheDoorPromptAndFLoadsTheStreet()
+    public void HugTutorial_HoldingXRefillsSanity_ThenTheDoorPromptAndFLoadsTheStreet()
     {
         FinishReveal();
         HugTutorialManager hug = HugTutorialManager.Instance;
@@ -361,7 +361,7 @@ public class LivingRoomTests : GameTest
     }
 
     [Fact]
-    public void Job17_Camera_FollowsXWithinLimits_ZoomsBelowTheBaseline_SpriteScalesWithDepthKeepingItsFacing()
+    public void Camera_FollowsXWithinLimits_ZoomsBelowTheBaseline_SpriteScalesWithDepthKeepingItsFacing()
     {
         FinishReveal();
         Camera camera = Camera.main;

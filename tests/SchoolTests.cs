@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 24-30: the school corridor and the dark corridor.</summary>
+/// <summary>The school corridor and the dark corridor.</summary>
 public class SchoolTests : GameTest
 {
     private static DarkCorridorSequenceController Sequence => DarkCorridorSequenceController.Instance;
@@ -25,7 +25,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job24_SchoolLines_OnEntryOnce_ForBothTriggers()
+    public void SchoolLines_OnEntryOnce_ForBothTriggers()
     {
         LoadScene("SchoolCorridor");
         Scenes.Zone("MathDoorLine", 0f, -0.7f, 0.2f, 1f).AddComponent<SchoolMathDoorDialogueTrigger>();
@@ -45,7 +45,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job25_MathDoor_EAfterTheLine_FadesPlaysTheLessonWakesUpAndLoadsTheDarkCorridor()
+    public void MathDoor_EAfterTheLine_FadesPlaysTheLessonWakesUpAndLoadsTheDarkCorridor()
     {
         LoadScene("SchoolCorridor");
         SchoolMathDoorTrigger door = Find<SchoolMathDoorTrigger>();
@@ -106,7 +106,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job26_SceneChanges_FadeFromBlackOnStart_TheEntranceKeyFadesAndLoadsOnce()
+    public void SceneChanges_FadeFromBlackOnStart_TheEntranceKeyFadesAndLoadsOnce()
     {
         Load("SchoolCorridor");
         SceneFadeController fade = Find<SceneFadeController>();
@@ -151,7 +151,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job27_CorridorProgress_IntroLine_LockedExitToStage1_NoiseToStage3()
+    public void CorridorProgress_IntroLine_LockedExitToStage1_NoiseToStage3()
     {
         Load("DarkCorridor");
         DarkCorridorIntro intro = Find<DarkCorridorIntro>();
@@ -205,7 +205,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job28_CaretakerReveal_ShowsTheMonsterPansTheCamera_ThenTheChaseClosesToOneUnit()
+    public void CaretakerReveal_ShowsTheMonsterPansTheCamera_ThenTheChaseClosesToOneUnit()
     {
         ReachStage3();
         DarkCorridorCaretakerReveal reveal = Find<DarkCorridorCaretakerReveal>();
@@ -254,7 +254,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job29_TheDrop_StopsPlayerAndChase_FlashesTheLine_TheMonsterGrabs_BlackThenBedroom()
+    public void TheDrop_StopsPlayerAndChase_FlashesTheLine_TheMonsterGrabs_BlackThenBedroom()
     {
         ReachStage3();
         DarkCorridorDropStopTrigger drop = Find<DarkCorridorDropStopTrigger>();
@@ -278,7 +278,7 @@ public class SchoolTests : GameTest
     }
 
     [Fact]
-    public void Job30_MonsterFrames_IdleLoopsAfterTheReveal_PointingOnceThenIdle_RunningLoops_AttackHolds_Stop()
+    public void MonsterFrames_IdleLoopsAfterTheReveal_PointingOnceThenIdle_RunningLoops_AttackHolds_Stop()
     {
         ReachStage3();
         PutPlayerAt(3f);

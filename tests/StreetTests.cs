@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 18-23: the street.</summary>
+/// <summary>The street.</summary>
 public class StreetTests : GameTest
 {
 
@@ -15,7 +15,7 @@ public class StreetTests : GameTest
 
 
     [Fact]
-    public void Job18_StreetDialogueManager_TypesLocksCompletesAdvances_ThenCallsBack_AndAsksAChoice()
+    public void StreetDialogueManager_TypesLocksCompletesAdvances_ThenCallsBack_AndAsksAChoice()
     {
         LoadStreet();
         PlayerMovement movement = Find<PlayerMovement>();
@@ -78,7 +78,7 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void Job19_StreetLines_TheSimpleLinesOnce_TheRoadWarningOnEveryEntry()
+    public void StreetLines_TheSimpleLinesOnce_TheRoadWarningOnEveryEntry()
     {
         LoadStreet();
         Play("hold RightArrow 0.5", "wait 3");
@@ -114,7 +114,7 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void Job20_CatChoice_YesSavesTheFlag_WalksToTheCatAndPetsIt_ThenOpensThePath()
+    public void CatChoice_YesSavesTheFlag_WalksToTheCatAndPetsIt_ThenOpensThePath()
     {
         LoadStreet();
         StreetCatChoiceTrigger choice = Find<StreetCatChoiceTrigger>();
@@ -157,7 +157,7 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void Job21_StreetNote_EInsideReadsThePagesOneByOne_OnceOnly_ThenHides()
+    public void StreetNote_EInsideReadsThePagesOneByOne_OnceOnly_ThenHides()
     {
         LoadStreet();
         StreetNotePickup note = Find<StreetNotePickup>();
@@ -215,7 +215,7 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void Job22_LeavingTheStreet_WalksRightWhileTheScreenFades_ThenLoadsTheSchool()
+    public void LeavingTheStreet_WalksRightWhileTheScreenFades_ThenLoadsTheSchool()
     {
         LoadStreet();
         StreetLeftSceneTrigger exit = Find<StreetLeftSceneTrigger>();
@@ -248,7 +248,7 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void Job23_CatSortingZone_PutsThePlayerBehindTheCatInsideAndBackOutside()
+    public void CatSortingZone_PutsThePlayerBehindTheCatInsideAndBackOutside()
     {
         LoadStreet();
         SpriteRenderer player = Player.GetComponentInChildren<SpriteRenderer>();
