@@ -1,5 +1,5 @@
 using UnityEngine;
-using LivingRoom; // ДОБАВЛЕНО: чтобы скрипт видел нашу статистику
+using LivingRoom; // чтобы скрипт видел нашу статистику
 
 /// <summary>
 /// Drains sanity while the player touches this trigger on the floor, unless some exemption applies.
@@ -49,7 +49,7 @@ public class BiteTrigger : MonoBehaviour
             PlayerFakeJump jumpScript = other.GetComponentInChildren<PlayerFakeJump>();
             if (jumpScript != null)
             {
-                // НОВОЕ УСЛОВИЕ: Если он прыгает (не стоит на земле) ИЛИ честно стоит на платформе — пропускаем !
+                // Если он прыгает (не стоит на земле) ИЛИ честно стоит на платформе — пропускаем !
                 if (!jumpScript.isGrounded || jumpScript.IsActuallyOnPlatform())
                 {
                     return; // На платформе безопасно, не наносим урон
@@ -58,7 +58,7 @@ public class BiteTrigger : MonoBehaviour
 
             Debug.Log("Контакт с монстром на полу! Минус " + sanityDamage + " рассудка.");
 
-            // === НОВАЯ СТРОКА: Запускаем анимацию кусания ===
+            // === Запускаем анимацию кусания ===
             if (LivingRoomIntro.Instance != null)
             {
                 LivingRoomIntro.Instance.TriggerMonsterBiteAnim();

@@ -158,17 +158,17 @@ public class CalmDownManager : MonoBehaviour
         isActive = false;
         // The letters are destroyed but the list keeps stale references until the next
         // SpawnLetters.
-        foreach (var check in spawnedLetters) Destroy(check);
+        foreach (var letter in spawnedLetters) Destroy(letter);
         if (timerText != null) timerText.gameObject.SetActive(false);
         Debug.Log("<color=green>Успех! Рассудок восстановлен.</color>");
         
-        // --- НОВЫЙ КОД: Восстановление рассудка в шкале ---
+        // --- Восстановление рассудка в шкале ---
         if (LivingRoom.PlayerStatsUI.Instance != null)
         {
             LivingRoom.PlayerStatsUI.Instance.RestoreFullSanity();
         }
 
-        // --- НОВАЯ СТРОКА: Возвращаем отсчет продолжения Интро ---
+        // --- Возвращаем отсчет продолжения Интро ---
         if (LivingRoomIntro.Instance != null)
         {
             LivingRoomIntro.Instance.FinishCalmingDown();
@@ -179,18 +179,18 @@ public class CalmDownManager : MonoBehaviour
     void FailMiniGame()
     {
         isActive = false;
-        foreach (var check in spawnedLetters) Destroy(check);
+        foreach (var letter in spawnedLetters) Destroy(letter);
         if (timerText != null) timerText.gameObject.SetActive(false);
         
         Debug.Log("<color=red>Не успел! Минус жизнь.</color>");
         
-        // --- НОВЫЙ КОД: Отнимаем жизнь ---
+        // --- Отнимаем жизнь ---
         if (LivingRoom.PlayerStatsUI.Instance != null)
         {
             LivingRoom.PlayerStatsUI.Instance.LoseLife();
         }
 
-        // --- НОВАЯ СТРОКА: Возвращаем отсчет продолжения Интро (даже если проиграли, чтобы игра не заморозилась) ---
+        // --- Возвращаем отсчет продолжения Интро (даже если проиграли, чтобы игра не заморозилась) ---
         if (LivingRoomIntro.Instance != null)
         {
             // Win and loss both end the same way here, so the intro continues either way.

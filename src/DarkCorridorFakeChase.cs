@@ -214,9 +214,7 @@ public class DarkCorridorFakeChase : MonoBehaviour
     /// </summary>
     private bool HasTrigger(Animator animator, string triggerName)
     {
-        AnimatorControllerParameter[] parameters = animator.parameters;
-
-        foreach (AnimatorControllerParameter parameter in parameters)
+        foreach (AnimatorControllerParameter parameter in animator.parameters)
         {
             if (parameter.name == triggerName &&
                 parameter.type == AnimatorControllerParameterType.Trigger)
